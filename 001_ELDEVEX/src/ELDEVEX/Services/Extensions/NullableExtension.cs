@@ -1,0 +1,16 @@
+using System;
+using System.Xml.Serialization;
+
+namespace ELDEVEX.Services.Extensions
+{
+    public static class NullableExtension
+    {
+        /// <summary>
+        /// Returns true when the object is not null.
+        /// </summary>
+        public static Boolean IsNull<T>(this T obj) where T : class  
+        {
+            return (obj != null);
+        }  
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace PelraTra.Entities
+{
+    public class Evento
+    {
+        public DateTime EventDate { get; set; }
+        public int EventType { get; set; }
+
+        public string Camera { get; set; }
+
+        public string Team { get; set; }
+
+        public Guid CompanyId { get; set; }
+
+        public string RawData { get; set; }
+
+        public string[] AuxSplit { get; set; }
+    }
+}
