@@ -493,4 +493,12 @@ namespace ZenbeRix
         public bool excluded { get; set; }
     }
 
+    /// <summary>
+    /// State of a firmware file on the API.
+    /// </summary>
+    public enum EStatus
+    {
+        Inactive,
+        Active
+    }
 }

@@ -148,6 +148,8 @@ namespace ELDEVEX.Setup
                 Thread.Sleep(50);
                 var result = File.ReadAllText(pathxml);
                 _Configuration = Common.Deserialize<Configuration>(result);
+                if (GetParam("API_URL") != null)
+                    ZenbeRix.RESTService.URL = GetParam("API_URL");
 
                 // All three folders are tested before refreshXml is checked, so a refresh still
                 // creates the folders and test-writes to them.

@@ -1,10 +1,8 @@
 using NLog;
 using ELDEVEX.Services.Extensions;
-using ELDEVEX.Services.RESTService;
 using PelraTra.Entities;
 using ELDEVEXMain.views;
 using IxviVo.entities;
-using ZenbeRix.ErrorHandling;
 using ZenbeRix.Report;
 using ZenbeRix.Sound;
 using System;

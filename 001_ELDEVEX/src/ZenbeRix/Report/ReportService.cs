@@ -2,7 +2,6 @@ using NLog;
 using OfficeOpenXml;
 using OfficeOpenXml.Drawing;
 using ELDEVEX.Services.Extensions;
-using ELDEVEX.Services.RESTService;
 using PelraTra.Entities;
 using IxviVo.entities;
 using System;

@@ -1,13 +1,18 @@
+using IxviVo.entities;
 using NLog;
+using NReco.VideoInfo;
+using PelraTra.Entities;
 using System;
+using System.IO;
+using System.Linq;
 
 namespace ELDEVEX.Services.Extensions
 {
     /// <summary>
-    /// Extension helpers for turning month numbers into short names; every call is logged through
-    /// NLog.
+    /// File helpers: where a camera's files are copied, what a scanned file records, and month
+    /// numbers turned into short names; every month call is logged through NLog.
     /// </summary>
-    public static class FileExtension
+    public static class FileInfoExtension
     {
         static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
@@ -43,6 +48,58 @@ namespace ELDEVEX.Services.Extensions
             }
             Logger.Info("ToMonthString returned " + value);
             return value;
+        }
+
+        /// <summary>
+        /// Combines the parts into one path, creates its folder and returns the path.
+        /// </summary>
+        public static string prepareNewPath(string[] parts)
+        {
+            var path = Path.Combine(parts);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            return path;
+        }
+
+        /// <summary>
+        /// Where a camera's video is copied: VIDEO_FOLDER/plate/year/month/name, by the file's last
+        /// write time.
+        /// </summary>
+        public static string GetMirrorPath(this FileInfo file)
+        {
+            return prepareNewPath(new string[] {
+                ELDEVEXMainConfig.CONFIG_PATH_VIDEOS,
+                file.Name.GetEndingName(),
+                file.LastWriteTime.ToString("yyyy"),
+                file.LastWriteTime.Month.ToString().ToMonthString(),
+                file.Name });
+        }
+
+        /// <summary>
+        /// The scanned file's record. A video's recording ends at its last write time and starts
+        /// its duration earlier; other files start and end at their last write time.
+        /// </summary>
+        public static Info ToInfo(this FileInfo file, DiskFileInfo diskFileInfo)
+        {
+            var info = new Info()
+            {
+                Name = file.Name,
+                Extension = file.Extension,
+                FullPath = file.FullName,
+                DirectoryName = file.DirectoryName,
+                Length = file.Length,
+                DtStartRecord = file.LastWriteTime,
+                DtEndRecord = file.LastWriteTime
+            };
+
+            if (file.Extension.ToLower() == ".mp4")
+            {
+                var media = new FFProbe().GetMediaInfo(file.FullName);
+                var video = media.Streams.FirstOrDefault(s => s.CodecType == "video");
+                if (video != null)
+                    info.Resolution = video.Width + "x" + video.Height;
+                info.DtStartRecord = info.DtEndRecord - media.Duration;
+            }
+            return info;
         }
     }
 }

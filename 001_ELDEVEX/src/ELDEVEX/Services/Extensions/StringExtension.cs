@@ -1,3 +1,4 @@
+using IxviVo.entities;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -34,6 +35,81 @@ namespace ELDEVEX.Services.Extensions
             var minutos = (int)((segundos % 3600) / 60);
             var segundosx = (int)((segundos % 3600) % 60);
             return $"{horas}:{minutos}:{segundosx}";
+        }
+
+        /// <summary>
+        /// The number in the text, or 0 when it is missing or not a number.
+        /// </summary>
+        public static int ToInt(this string value)
+        {
+            int.TryParse(value, out int result);
+            return result;
+        }
+
+        public static uint ToUInt(this string value)
+        {
+            uint.TryParse(value, out uint result);
+            return result;
+        }
+
+        /// <summary>
+        /// True only for "true", in any case.
+        /// </summary>
+        public static bool IsTrue(this string value)
+        {
+            return string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// The drive that holds the path, as DriveInfo names it: the longest drive name that the
+        /// full path starts with, e.g. "D:\" for "D:\videos", or "/media/cam1" for a camera
+        /// mounted there.
+        /// </summary>
+        public static string GetRootDiskName(this string path)
+        {
+            var fullPath = Path.GetFullPath(path);
+            return DriveInfo.GetDrives()
+                .Select(d => d.Name)
+                .Where(name => fullPath.StartsWith(name))
+                .OrderByDescending(name => name.Length)
+                .FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Camera files are named team_..._plate.ext: the team is the text before the first '_',
+        /// the whole name without its extension when there is none.
+        /// </summary>
+        public static string GetTeamName(this string fileName)
+        {
+            var name = Path.GetFileNameWithoutExtension(fileName);
+            return name.Split('_').First();
+        }
+
+        /// <summary>
+        /// The plate: the text after the last '_' of the name without its extension.
+        /// </summary>
+        public static string GetEndingName(this string fileName)
+        {
+            var name = Path.GetFileNameWithoutExtension(fileName);
+            return name.Split('_').Last();
+        }
+
+        public static string GetTeamName(this List<Info> fileList)
+        {
+            return fileList.NamingFile().GetTeamName();
+        }
+
+        public static string GetEndingName(this List<Info> fileList)
+        {
+            return fileList.NamingFile().GetEndingName();
+        }
+
+        /// <summary>
+        /// The file whose name gives a camera's team and plate: its first video, else its first file.
+        /// </summary>
+        private static string NamingFile(this List<Info> fileList)
+        {
+            return (fileList.FirstOrDefault(f => f.Extension.ToLower() == ".mp4") ?? fileList.First()).Name;
         }
     }
     class StringComparer : IEqualityComparer<object>

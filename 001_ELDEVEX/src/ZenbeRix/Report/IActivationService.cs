@@ -1,0 +1,11 @@
+using System;
+
+namespace ZenbeRix.Report
+{
+    public interface IActivationService
+    {
+        void CreateInstallationFile();
+
+        DateTime GetTrialDate();
+    }
+}
