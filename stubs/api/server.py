@@ -50,6 +50,12 @@ class Handler(BaseHTTPRequestHandler):
             fields.update(parse_qs(text))
         return body, {k: v[0] for k, v in fields.items()}
 
+    def create(self, items, body, label, name):
+        """Stores the record under a new id and answers the id as a JSON string."""
+        body["Id"] = str(uuid.uuid4())
+        items.append(body)
+        return self.send(200, body["Id"], f"created {label} {name} {body['Id']}")
+
     def route(self):
         url = urlsplit(self.path)
         if not url.path.startswith(PREFIX):
@@ -62,23 +68,17 @@ class Handler(BaseHTTPRequestHandler):
             company = found(partners, lambda c: c["Name"] == parts[2])
             return self.send(200, company, f"partner {company['Id']}") if company else self.send(404, note="no partner")
         if self.command == "POST" and parts == ["Partner"]:
-            body["Id"] = str(uuid.uuid4())
-            partners.append(body)
-            return self.send(200, body["Id"], f"created partner {body['Name']} {body['Id']}")
+            return self.create(partners, body, "partner", body['Name'])
         if self.command == "POST" and parts == ["Dockstation", "GetByName"]:
             dock = found(docks, lambda d: d.get("code") == fields.get("Code") and d.get("CompanyId") == fields.get("CompanyId"))
             return self.send(200, dock, f"dock {dock['Id']}") if dock else self.send(404, note=f"no dock {fields.get('Code')}")
         if self.command == "POST" and parts == ["Dockstation"]:
-            body["Id"] = str(uuid.uuid4())
-            docks.append(body)
-            return self.send(200, body["Id"], f"created dock {body.get('code')} {body['Id']}")
+            return self.create(docks, body, "dock", body.get('code'))
         if self.command == "GET" and parts == ["Disk", "DiskByName"]:
             disk = found(disks, lambda d: d.get("name") == fields.get("name") and d.get("dockstationId") == fields.get("DockId"))
             return self.send(200, disk, f"disk {disk['Id']}") if disk else self.send(404, note=f"no disk {fields.get('name')}")
         if self.command == "POST" and parts == ["Disk"]:
-            body["Id"] = str(uuid.uuid4())
-            disks.append(body)
-            return self.send(200, body["Id"], f"created disk {body.get('name')} {body['Id']}")
+            return self.create(disks, body, "disk", body.get('name'))
         if self.command == "POST" and parts == ["File", "All"]:
             files.extend(body.get("fileList", []))
             return self.send(200, note=f"stored {len(body.get('fileList', []))} files")
