@@ -14,7 +14,8 @@ using ZenbeRix.Copy;
 namespace IxviVo.Tests
 {
     /// <summary>
-    /// Docking started once, with smart update on, on the view registered as Program registers it.
+    /// Docking started once, with smart update on and the camera's originals deleted, on the view
+    /// registered as Program registers it.
     /// </summary>
     public class DockingFixture
     {
@@ -22,7 +23,7 @@ namespace IxviVo.Tests
 
         public DockingFixture()
         {
-            TestApp.Configure(TestApp.NewFolder(), "SMARTUPDATE_ENABLE", "true", "PARCEIRA", "Parceira Docking");
+            TestApp.Configure(TestApp.NewFolder(), "SMARTUPDATE_ENABLE", "true", "DELETE_ORIGIN", "true", "PARCEIRA", "Parceira Docking");
             CopyService.CompanyID = RESTService.GetPartnerId(ELDEVEXMainConfig.CONFIG_PARCEIRA);
             View = new DockView(null);
             Program.views["MainView"] = View;
@@ -49,6 +50,8 @@ namespace IxviVo.Tests
         public void Docking_CopiesVideosAndLogsReportsAndSendsFilesAndEvents()
         {
             var camera = TestApp.MakeCamera("EQA", "PLA1", "2026-12-01 08:00:00 CAM Ligando", "2026-12-01 17:30:00 CAM Desligando");
+            var video = new FileInfo(Path.Combine(camera, "DCIM", "EQA_20261201_PLA1.mp4"));
+            var month = video.LastWriteTime.Month.ToString().ToMonthString();
             var events = Api.Output.Count(l => l.Contains("stored 2 events"));
             var mountPoint = TestApp.Mount(camera);
             try
@@ -61,8 +64,8 @@ namespace IxviVo.Tests
                 TestApp.Unmount(mountPoint);
             }
 
-            var video = new FileInfo(Path.Combine(camera, "DCIM", "EQA_20261201_PLA1.mp4"));
-            var month = video.LastWriteTime.Month.ToString().ToMonthString();
+            Assert.False(File.Exists(video.FullName));
+            Assert.Empty(Directory.GetFiles(camera, "*.log"));
             Assert.True(File.Exists(Path.Combine(ELDEVEXMainConfig.CONFIG_PATH_VIDEOS, "PLA1", video.LastWriteTime.ToString("yyyy"), month, video.Name)));
             Assert.Single(Directory.GetFiles(Path.Combine(ELDEVEXMainConfig.CONFIG_PATH_LOG, "PLA1"), "EQA_*.log"));
             Assert.Single(Directory.GetFiles(ELDEVEXMainConfig.CONFIG_PATH_REPORT, "report_dock_EQA_PLA1_*.xlsx"));

@@ -93,9 +93,9 @@ namespace ZenbeRix.Copy
         }
 
         /// <summary>
-        /// Order matters: files are scanned, plate and team names are set, files are copied, then
-        /// synced, then both reports and events are built. The reports read SlotDisk names that are
-        /// set here.
+        /// Order matters: files are scanned, plate and team names are set, events are read from the
+        /// logs before the copy may delete them, files are copied, then synced, then both reports
+        /// are built. The reports read SlotDisk names that are set here.
         /// </summary>
         public void StartCopy(SlotDisk Disk)
         {
@@ -139,17 +139,6 @@ namespace ZenbeRix.Copy
                     if (this.CurrentView != null)
                         this.CurrentView.UpdateText(Disk.idx, $@"Copiando{'\n'}{Disk.EndingName}");
 
-                    CopyAllFile(diskFileInfo);
-
-                    // A failed sync is only logged; reports and events are still produced.
-                    if (!RESTService.SyncAllFiles(diskFileInfo))
-                    {
-                        Logger.Error("StartCopy | Erro ao sincronizar arquivos");
-                    }
-
-                    ReportService.CreateSummaryReport(diskFileInfo, new ReportFilter() { Enabled = false });
-                    ReportService.CreateDetailReport(diskFileInfo);
-
                     var eventExistsBeforeInsert = false;
 
                     // GetEventsFromLog never returns null, so this flag is always true.
@@ -159,6 +148,17 @@ namespace ZenbeRix.Copy
                         eventExistsBeforeInsert = true;
 
                     Logger.Info($"informações: {eventExistsBeforeInsert}");
+
+                    CopyAllFile(diskFileInfo);
+
+                    // A failed sync is only logged; reports are still produced.
+                    if (!RESTService.SyncAllFiles(diskFileInfo))
+                    {
+                        Logger.Error("StartCopy | Erro ao sincronizar arquivos");
+                    }
+
+                    ReportService.CreateSummaryReport(diskFileInfo, new ReportFilter() { Enabled = false });
+                    ReportService.CreateDetailReport(diskFileInfo);
                 }
                 else
                 {
