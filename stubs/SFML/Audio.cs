@@ -12,7 +12,7 @@ namespace SFML.Audio
         Playing
     }
 
-    public class Music
+    public class Music : IDisposable
     {
         private readonly IntPtr handle;
 
@@ -28,8 +28,11 @@ namespace SFML.Audio
 
         public void Play() => sfMusic_play(handle);
 
+        public void Dispose() => sfMusic_destroy(handle);
+
         [DllImport("csfml-audio")] private static extern IntPtr sfMusic_createFromFile(string filename);
         [DllImport("csfml-audio")] private static extern void sfMusic_play(IntPtr music);
         [DllImport("csfml-audio")] private static extern SoundStatus sfMusic_getStatus(IntPtr music);
+        [DllImport("csfml-audio")] private static extern void sfMusic_destroy(IntPtr music);
     }
 }

@@ -58,6 +58,7 @@ namespace IxviVo.Tests
             {
                 TestApp.WaitFor(() => docking.SlotText("Finalizado\nPLA1") != null);
                 TestApp.WaitFor(() => Api.Output.Count(l => l.Contains("stored 2 events")) > events, 20);
+                TestApp.WaitFor(() => Directory.GetFiles(ELDEVEXMainConfig.CONFIG_PATH_REPORT, "report_EQA_PLA1_*.xlsx").Any(), 20);
             }
             finally
             {
@@ -103,6 +104,16 @@ namespace IxviVo.Tests
         {
             var served = File.ReadAllText(Api.FirmwareFile);
             Assert.Equal(served, File.ReadAllText(Path.Combine("SmartUpdates", "camera_fw_v3.bin")));
+            var url = RESTService.URL;
+            RESTService.URL = Api.Url + "Erro/";
+            try
+            {
+                Assert.Null(RESTService.GetLatestVersion(CopyService.CompanyID));
+            }
+            finally
+            {
+                RESTService.URL = url;
+            }
 
             var camera = TestApp.MakeCamera("EQC", "PLC3");
             var mountPoint = TestApp.Mount(camera);

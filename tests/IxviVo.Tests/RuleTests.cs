@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 using ZenbeRix.Disk;
 using ZenbeRix.Report;
@@ -34,6 +35,13 @@ namespace IxviVo.Tests
             TestApp.WaitFor(() => disks.GetAvailableSlot() == 1, 10);
             disks.AttachDisk("/nonexistent/d", view, false);
             Assert.Equal("Carregando", view.Texts["SLOT_001"].DisplayedString);
+            Assert.Equal(3, disks.GetAvailableSlot());
+
+            // Docked again before the removal's worker thread runs, the disk keeps a slot.
+            disks.RemoveDisk("/nonexistent/a", view);
+            disks.AttachDisk("/nonexistent/a", view, false);
+            Thread.Sleep(500);
+            Assert.Equal("Carregando", view.Texts["SLOT_000"].DisplayedString);
             Assert.Equal(3, disks.GetAvailableSlot());
         }
 
@@ -71,6 +79,25 @@ namespace IxviVo.Tests
             Assert.Equal(new[] { new DateTime(2026, 12, 1, 8, 0, 0), new DateTime(2026, 12, 1, 17, 30, 0) }, events.Select(e => e.EventDate));
             Assert.Equal(new[] { 0, 1 }, events.Select(e => e.EventType));
             Assert.All(events, e => Assert.Equal(disk.PartnerId, e.CompanyId));
+        }
+
+        [Fact]
+        public void DetailReport_IsNotMadeForAnEmptyScanOrOnlyLogs()
+        {
+            TestApp.Configure(TestApp.NewFolder());
+            var folder = TestApp.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "EQ5_VAZIO.log"), "");
+            File.WriteAllText(Path.Combine(folder, "EQ5_PL5.log"), "2026-12-01 08:00:00 CAM Ligando");
+
+            foreach (var log in Directory.GetFiles(folder))
+            {
+                var disk = new DiskFileInfo(Guid.Empty, Guid.Empty, Guid.Empty, new SlotDisk { TeamName = "EQ5", EndingName = "PL5" });
+                disk.fileList.Add(new FileInfo(log).ToInfo(disk));
+                disk.TotalLength = disk.fileList[0].Length;
+                new ReportService().CreateDetailReport(disk);
+            }
+
+            Assert.Empty(Directory.GetFiles(ELDEVEXMainConfig.CONFIG_PATH_REPORT, "*.xlsx"));
         }
 
         [Fact]

@@ -182,11 +182,6 @@ namespace ELDEVEX
                 sprite.Position = new Vector2f((float)(sprite.Position.X * ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT), (float)(sprite.Position.Y * ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT));
             }
 
-            // The scaled values are restored before Draw, so the resize block above has no effect
-            // on what is drawn.
-            sprite.Scale = actualScale;
-            sprite.Position = actualPosition;
-
             window.Draw(sprite);
 
             if (ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT != 1)

@@ -65,9 +65,9 @@ namespace ZenbeRix
                     .AddHeader("content-type", "application/json")
                     .AddParameter("application/json",
                     JsonConvert.SerializeObject(eventosViewModel, new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore }), RestSharp.ParameterType.RequestBody);
-                // The response is not inspected, so an HTTP error on the server side is neither
-                // logged nor reported to the caller.
                 var response = client.Execute(request);
+                if (response.StatusCode != HttpStatusCode.OK)
+                    Logger.Error($"CreateEvent | Erro HTTP ao enviar eventos ao servidor : {URL} | {response.StatusCode}");
             }
             catch (Exception exc)
             {
@@ -103,9 +103,8 @@ namespace ZenbeRix
                 var request = new RestSharp.RestRequest(Method.GET).AddHeader("content-type", "application/json");
                 var response = client.Execute(request);
 
-                // Returns the raw response body whatever the HTTP status, so an error page can
-                // come back as bytes. Returns null only when an exception is thrown.
-                return response.RawBytes;
+                // Only a 200 OK body is the firmware; an error status or an exception returns null.
+                return response.StatusCode == HttpStatusCode.OK ? response.RawBytes : null;
             }
             catch (Exception e)
             {
@@ -147,6 +146,9 @@ namespace ZenbeRix
 
                 var request = new RestSharp.RestRequest(Method.GET).AddHeader("content-type", "application/json");
                 var response = client.Execute(request);
+                // A request that got no answer is a failure, not an unknown partner.
+                if (response.ErrorException != null)
+                    throw response.ErrorException;
 
                 var company = JsonConvert.DeserializeObject<Company>(response.Content);
 
@@ -219,6 +221,9 @@ namespace ZenbeRix
                     .AddParameter("DockId", dockId);
 
                 var response = client.Execute(request);
+                // A request that got no answer is a failure, not an unknown disk.
+                if (response.ErrorException != null)
+                    throw response.ErrorException;
 
                 var disk = JsonConvert.DeserializeObject<Disks>(response.Content);
 

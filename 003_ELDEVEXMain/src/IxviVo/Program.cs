@@ -264,11 +264,6 @@ namespace IxviVo
                                 );
                             }
 
-                            // These assignments run before drawing, so the restored unscaled
-                            // values are what gets drawn even when the resize factor is not 1.
-                            image.Value.Scale = scale;
-                            image.Value.Position = pos;
-
                             window.Draw(image.Value);
 
                             if (ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT != 1)
@@ -302,8 +297,6 @@ namespace IxviVo
                                          (float)(txt.Value.Position.Y * ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT)
                                     );
                                 }
-                                txt.Value.Scale = scale;
-                                txt.Value.Position = pos;
                                 window.Draw(txt.Value);
 
                                 if (ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT != 1)

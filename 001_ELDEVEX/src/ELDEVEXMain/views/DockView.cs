@@ -26,6 +26,7 @@ namespace ELDEVEXMain.views
 
         public Timer HDTimer { get; set; }
         public Timer ClockTimer { get; set; }
+        private volatile bool HDStatusDue = false;
 
         /// <summary>
         /// Runs the first-time setup only once: shows the disk gauge at once, then refreshes it
@@ -37,8 +38,8 @@ namespace ELDEVEXMain.views
             {
                 VIEW_READY = true;
                 UpdateHDStatus();
-                // System.Timers.Timer raises Elapsed on a thread-pool thread, so UpdateHDStatus
-                // runs off the drawing thread.
+                // System.Timers.Timer raises Elapsed on a thread-pool thread, so it only marks the
+                // gauge as due; the draw loop's next call refreshes it between frames.
                 HDTimer = new Timer() { Interval = 5000 };
                 HDTimer.Enabled = true;
                 HDTimer.Elapsed += OnTimerEvent;
@@ -49,6 +50,11 @@ namespace ELDEVEXMain.views
                 {
                     loadingImg.Hide = true;
                 }
+            }
+            else if (HDStatusDue)
+            {
+                HDStatusDue = false;
+                UpdateHDStatus();
             }
         }
 
@@ -61,7 +67,7 @@ namespace ELDEVEXMain.views
 
         private void OnTimerEvent(object sender, EventArgs e)
         {
-            UpdateHDStatus();
+            HDStatusDue = true;
         }
 
         public void UpdateHDStatus()

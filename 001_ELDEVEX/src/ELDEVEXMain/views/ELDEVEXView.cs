@@ -47,7 +47,7 @@ namespace ELDEVEXMain.views
 
         public void UpdateWindowText(string key, string text)
         {
-            var textPartner = Texts[key];
+            Texts.TryGetValue(key, out var textPartner);
             if (textPartner != null)
                 textPartner.DisplayedString = text;
         }

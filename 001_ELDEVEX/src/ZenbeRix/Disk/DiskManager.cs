@@ -27,11 +27,19 @@ namespace ZenbeRix.Disk
         /// 32 is only the initial capacity; nothing here rejects a 33rd disk.
         /// </summary>
         private Dictionary<string, SlotDisk> Disks = new Dictionary<string, SlotDisk>(MAX_DISKS);
+        /// <summary>
+        /// Removals not yet awaited by an attach; the drive watch calls attach and remove in turn.
+        /// </summary>
+        private List<Task> Removals = new List<Task>();
 
         public void AttachDisk(string Disk, DockView view, bool bSmartUpdateEnabled)
         {
             try
             {
+                // A disk removed and docked again must be out of the dictionary first, and a freed
+                // slot reset on screen before it is given again.
+                Task.WaitAll(Removals.ToArray());
+                Removals.Clear();
                 // The slot is picked before the disk is added, so two attaches running at once can
                 // get the same index.
                 int sIndex = GetAvailableSlot();
@@ -45,7 +53,8 @@ namespace ZenbeRix.Disk
                 view.UpdateText(slotDisk.idx, "Carregando");
                 // Add throws if the same disk is already attached; the catch logs it and no copy
                 // starts.
-                Disks.Add(Disk, slotDisk);
+                lock (Disks)
+                    Disks.Add(Disk, slotDisk);
 
                 Logger.Info($"Conectado Disk {Disk} - Slot {slotDisk.idx}");
 
@@ -64,14 +73,17 @@ namespace ZenbeRix.Disk
                 SoundService.PlaySound("turin_disconnect.ogg");
 
                 // The slot reset and the removal from the dictionary run on a worker thread, so
-                // GetAvailableSlot can briefly still see the old slot as taken.
-                Task t = Task.Factory.StartNew(() =>
+                // GetAvailableSlot can briefly still see the old slot as taken; AttachDisk waits
+                // for them.
+                Removals.Add(Task.Factory.StartNew(() =>
                 {
                     try
                     {
                         // The indexer throws KeyNotFoundException for an unknown disk; that is
                         // caught below, and Remove still runs.
-                        var slotDisk = Disks[disk];
+                        SlotDisk slotDisk;
+                        lock (Disks)
+                            slotDisk = Disks[disk];
                         if (slotDisk != null)
                         {
                             view.UpdateText(slotDisk.idx, "Aguardando...");
@@ -91,8 +103,9 @@ namespace ZenbeRix.Disk
                         Logger.Error(ex, "Error when setting AGUARDANDO...");
                     }
 
-                    Disks.Remove(disk);
-                });
+                    lock (Disks)
+                        Disks.Remove(disk);
+                }));
             }
             catch (Exception ex)
             {
@@ -110,7 +123,9 @@ namespace ZenbeRix.Disk
 
             try
             {
-                var dicKeyCopy = Disks.OrderBy(kp => kp.Value.idx).Select(kp => kp.Value.idx).ToList();
+                List<int> dicKeyCopy;
+                lock (Disks)
+                    dicKeyCopy = Disks.OrderBy(kp => kp.Value.idx).Select(kp => kp.Value.idx).ToList();
 
                 foreach (var value in dicKeyCopy)
                 {

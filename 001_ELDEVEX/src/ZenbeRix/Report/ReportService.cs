@@ -91,8 +91,6 @@ namespace ZenbeRix.Report
                     ExcelWorksheet worksheet = package.Workbook.Worksheets[1];
                     int j = 1;
 
-                    CultureInfo culture = new System.Globalization.CultureInfo("pt-BR");
-
                     foreach (SummaryReport item in report)
                     {
                         try
@@ -104,10 +102,9 @@ namespace ZenbeRix.Report
                             worksheet.Cells[7, j++].Value = item.Placa;
                             worksheet.Cells[7, j++].Value = item.Parceira;
                             worksheet.Cells[7, j++].Value = item.Base;
-                            // The number format is set to the current culture's short date, but
-                            // the value stored is a pt-BR string, so Excel keeps it as text.
+                            // A date cell, shown in the current culture's short date.
                             worksheet.Cells[7, j].Style.Numberformat.Format = System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern;
-                            worksheet.Cells[7, j++].Value = (item.DtCopy).ToString("d", culture);
+                            worksheet.Cells[7, j++].Value = item.DtCopy;
                             worksheet.Cells[7, j++].Value = item.DiskSizeGB;
                             worksheet.Cells[7, j++].Value = item.FilesSizeGB;
                             worksheet.Cells[7, j++].Value = item.FilesCopied;
@@ -147,9 +144,11 @@ namespace ZenbeRix.Report
         {
             Logger.Info("Creating new Report Detailed...| " + ELDEVEXMainConfig.CONFIG_PATH_REPORT);
 
+            // As in the summary, a scan with no bytes makes no report.
+            if (diskFileInfo.TotalLength == 0)
+                return;
+
             var TotalFilesSize = diskFileInfo.fileList.Sum(c => c.Length);
-            // Divides by TotalLength with no zero check; an empty scan throws
-            // DivideByZeroException here.
             var DiskUsage = diskFileInfo.fileList.Sum(c => c.Length) / diskFileInfo.TotalLength;
 
             List<DetailReport> report = new List<DetailReport>();
@@ -188,8 +187,6 @@ namespace ZenbeRix.Report
                 int i = 7;
                 int j = 1;
 
-                CultureInfo culture = new System.Globalization.CultureInfo("pt-BR");
-
                 foreach (DetailReport item in report)
                 {
                     j = 1;
@@ -198,7 +195,7 @@ namespace ZenbeRix.Report
                     worksheet.Cells[i, j++].Value = item.Parceira;
                     worksheet.Cells[i, j++].Value = item.Base;
                     worksheet.Cells[i, j].Style.Numberformat.Format = System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern;
-                    worksheet.Cells[i, j++].Value = (item.DtCopy).ToString("d", culture);
+                    worksheet.Cells[i, j++].Value = item.DtCopy;
                     worksheet.Cells[i, j++].Value = item.DiskSizeGB;
                     worksheet.Cells[i, j++].Value = item.Filename;
                     worksheet.Cells[i, j++].Value = item.FileSizeMB;
@@ -209,9 +206,11 @@ namespace ZenbeRix.Report
 
                 }
 
-                // There is no try/catch around saving, so a null first item or an I/O error
-                // propagates to the caller.
+                // A disk with only logs and texts has no rows and makes no report. There is no
+                // try/catch around saving, so an I/O error propagates to the caller.
                 var firstReportItem = report.FirstOrDefault();
+                if (firstReportItem == null)
+                    return;
 
                 string folderPath = Path.Combine(ELDEVEXMainConfig.CONFIG_PATH_REPORT, "report_" + firstReportItem.Equipe + "_" + firstReportItem.Placa + "_" + DateTime.Now.ToString("yyyy_MM_dd_H_mm_ss") + ".xlsx");
                 Logger.Info("RPT - ARQUIVO SALVO EM: " + folderPath);
@@ -246,9 +245,10 @@ namespace ZenbeRix.Report
                         if (line.IndexOf("Ligando") > 0 || line.IndexOf("Desligando") > 0)
                         {
                             // The line is expected to be space-separated as date, time, one more
-                            // token, then the keyword; a shorter line throws
-                            // IndexOutOfRangeException, which is not caught here.
+                            // token, then the keyword; a shorter line is skipped.
                             _event.AuxSplit = line.Split(' ');
+                            if (_event.AuxSplit.Length < 4)
+                                continue;
 
                             eventList.Add(new Event
                             {

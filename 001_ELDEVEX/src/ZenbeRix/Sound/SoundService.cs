@@ -20,13 +20,15 @@ namespace ZenbeRix.Sound
             {
                 // Files are resolved relative to the res folder under the current working
                 // directory.
-                Music music = new Music(Path.Combine("res/" , soundPath));
-                music.Play();
-                // Polls every 100 ms so the Music object stays referenced until playback ends.
-                // Only the background task waits.
-                while (music.Status == SoundStatus.Playing)
+                using (Music music = new Music(Path.Combine("res/" , soundPath)))
                 {
-                    System.Threading.Thread.Sleep(100);
+                    music.Play();
+                    // Polls every 100 ms until playback ends, then the music and its file are
+                    // released. Only the background task waits.
+                    while (music.Status == SoundStatus.Playing)
+                    {
+                        System.Threading.Thread.Sleep(100);
+                    }
                 }
 
             }

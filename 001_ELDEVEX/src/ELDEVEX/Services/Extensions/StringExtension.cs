@@ -116,11 +116,9 @@ namespace ELDEVEX.Services.Extensions
     {
         public bool Equals(object x, object y)
         {
-            // Both branches compare object references, so two equal strings held in separate
-            // instances are not equal here.
             if (x == y) return true;
             else if (x == null || y == null) return false;
-            else return x == y;
+            else return x.Equals(y);
         }
 
         public int GetHashCode(object obj)
