@@ -98,9 +98,7 @@ namespace ELDEVEXMain.views
             var view = GuiViewModel.Views.View.Where(x => x.Name == ViewName).FirstOrDefault();
             if (view != null)
             {
-                // The conditional proceeds into the loop when IsNull returns true, so the meaning
-                // of IsNull decides whether assets load.
-                if (view.Assets.Images.IsNull())
+                if (view.Assets.Images.IsNotNull())
                 {
                     // Items are added in descending Z order, and dictionaries keep insertion order
                     // only incidentally, so draw order depends on how each collection is iterated.
@@ -110,7 +108,7 @@ namespace ELDEVEXMain.views
                     }
                 }
 
-                if (view.Assets.Labels.IsNull())
+                if (view.Assets.Labels.IsNotNull())
                 {
                     foreach (var item in view.Assets.Labels.Label.OrderByDescending(o => o.Z.ToInt()))
                     {
@@ -118,7 +116,7 @@ namespace ELDEVEXMain.views
                     }
                 }
 
-                if (view.Assets.Anims.IsNull())
+                if (view.Assets.Anims.IsNotNull())
                 {
                     foreach (var anim in view.Assets.Anims.Anim.OrderByDescending(o => o.Z.ToInt()))
                     {

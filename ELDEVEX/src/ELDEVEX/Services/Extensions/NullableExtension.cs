@@ -8,7 +8,7 @@ namespace ELDEVEX.Services.Extensions
         /// <summary>
         /// Returns true when the object is not null.
         /// </summary>
-        public static Boolean IsNull<T>(this T obj) where T : class  
+        public static Boolean IsNotNull<T>(this T obj) where T : class  
         {
             return (obj != null);
         }  
