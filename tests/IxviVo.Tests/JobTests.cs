@@ -31,7 +31,7 @@ namespace IxviVo.Tests
             var partnerId = RESTService.GetPartnerId(partner);
             Assert.NotEqual(Guid.Empty, partnerId);
             Assert.Equal(partnerId, RESTService.GetPartnerId(partner));
-            var dockId = RESTService.GetDockstiationId(ELDEVEXMainConfig.CONFIG_DOCKSTATION, partnerId);
+            var dockId = RESTService.GetDockstationId(ELDEVEXMainConfig.CONFIG_DOCKSTATION, partnerId);
             var diskId = RESTService.GetDiskId(dockId, folder);
             Assert.NotEqual(Guid.Empty, diskId);
             Assert.Equal(diskId, RESTService.GetDiskId(dockId, folder));

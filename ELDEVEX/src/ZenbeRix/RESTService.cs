@@ -171,11 +171,11 @@ namespace ZenbeRix
             }
         }
 
-        public static Guid GetDockstiationId(string dockstationName, Guid companyId)
+        public static Guid GetDockstationId(string dockstationName, Guid companyId)
         {
             try
             {
-                Logger.Info("GetDockstiationId | Busca de Dock: " + dockstationName);
+                Logger.Info("GetDockstationId | Busca de Dock: " + dockstationName);
                 var client = new RestSharp.RestClient(URL + "Dockstation/GetByName");
 
                 // Code and CompanyId go as request parameters, not as a JSON body, even though the
@@ -191,7 +191,7 @@ namespace ZenbeRix
 
                 if (dock != null)
                 {
-                    Logger.Info("GetDockstiationId | Busca de Dock: ENCONTRADO");
+                    Logger.Info("GetDockstationId | Busca de Dock: ENCONTRADO");
                     return dock.Id;
                 }
 
@@ -201,7 +201,7 @@ namespace ZenbeRix
             }
             catch (Exception e)
             {
-                Logger.Error(e, "GetDockstiationId | Erro de comunicao com servidor: " + URL);
+                Logger.Error(e, "GetDockstationId | Erro de comunicao com servidor: " + URL);
                 return Guid.Empty;
             }
         }

@@ -30,7 +30,7 @@ namespace IxviVo
         public static SetupService SetupService { get; set; } = new SetupService();
         public static ActivationService activationService { get; set; } = new ActivationService();
         public static Dictionary<string, ELDEVEXView> views = new Dictionary<string, ELDEVEXView>();
-        public static ELDEVEXView CurrenView = null;
+        public static ELDEVEXView CurrentView = null;
         /// <summary>
         /// The main entry point for the application.
         /// </summary>
@@ -192,15 +192,15 @@ namespace IxviVo
                 window.TouchEnded += OnTouchScreenPressed;
                 window.MouseButtonPressed += OnMousePressed;
 
-                CurrenView = new DockView(window);
-                views.Add("MainView", CurrenView);
+                CurrentView = new DockView(window);
+                views.Add("MainView", CurrentView);
                 #endregion
 
                 // These lookups run in order because each id feeds the next; the disk is named by
                 // the text before the first backslash of the video path, for example "D:" from
                 // "D:\\videos".
                 CopyService.CompanyID = RESTService.GetPartnerId(ELDEVEXMainConfig.CONFIG_PARCEIRA);
-                CopyService.DockstationId = RESTService.GetDockstiationId(ELDEVEXMainConfig.CONFIG_DOCKSTATION, CopyService.CompanyID);
+                CopyService.DockstationId = RESTService.GetDockstationId(ELDEVEXMainConfig.CONFIG_DOCKSTATION, CopyService.CompanyID);
                 CopyService.DiskId = RESTService.GetDiskId(CopyService.DockstationId, ELDEVEXMainConfig.CONFIG_PATH_VIDEOS.Split(new char[] { '\\' }).ElementAt(0));
 
 
@@ -356,12 +356,12 @@ namespace IxviVo
 
         private static void OnKeyPressed(object sender, SFML.Window.KeyEventArgs e)
         {
-            KeyBoard.RunPress((RenderWindow)sender, e, CurrenView);
+            KeyBoard.RunPress((RenderWindow)sender, e, CurrentView);
         }
 
         private static void OnKeyReleased(object sender, SFML.Window.KeyEventArgs e)
         {
-            KeyBoard.RunRelease((RenderWindow)sender, e, CurrenView);
+            KeyBoard.RunRelease((RenderWindow)sender, e, CurrentView);
         }
 
         private static void OnTouchScreenPressed(object sender, SFML.Window.TouchEventArgs e)

@@ -153,7 +153,7 @@ namespace ELDEVEX.Setup
 
                 // All three folders are tested before refreshXml is checked, so a refresh still
                 // creates the folders and test-writes to them.
-                if (ValidadePathAndDisk(GetParam("VIDEO_FOLDER")) && ValidadePathAndDisk(GetParam("REPORT_FOLDER")) && ValidadePathAndDisk(GetParam("LOG_FOLDER")) && !refreshXml)
+                if (ValidatePathAndDisk(GetParam("VIDEO_FOLDER")) && ValidatePathAndDisk(GetParam("REPORT_FOLDER")) && ValidatePathAndDisk(GetParam("LOG_FOLDER")) && !refreshXml)
                 {
                     ELDEVEXMainConfig.CONFIG_PATH_VIDEOS = GetParam("VIDEO_FOLDER");
                     ELDEVEXMainConfig.CONFIG_PATH_REPORT = GetParam("REPORT_FOLDER");
@@ -204,7 +204,7 @@ namespace ELDEVEX.Setup
         /// Creates the folder if needed, then writes and deletes a probe file to check it can be
         /// written to. An IO error throws to the caller.
         /// </summary>
-        public bool ValidadePathAndDisk(string path)
+        public bool ValidatePathAndDisk(string path)
         {
             ZenbeRix.Copy.CopyService.CreateDirSafe(path);
 
