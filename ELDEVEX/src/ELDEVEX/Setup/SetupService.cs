@@ -47,9 +47,9 @@ namespace ELDEVEX.Setup
             var serializer = new XmlSerializer(typeof(T), xRoot);
 
 
-            using (var stringWriter = new StringReader(input))
+            using (var stringReader = new StringReader(input))
             {
-                return (T)serializer.Deserialize(stringWriter);
+                return (T)serializer.Deserialize(stringReader);
             }
         }
     }

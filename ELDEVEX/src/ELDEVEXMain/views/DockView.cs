@@ -96,9 +96,9 @@ namespace ELDEVEXMain.views
 
         public void UpdateStatusText(string text)
         {
-            var itemSlot = Texts["STATUS_BAR_DOWN"];
-            if (itemSlot != null)
-                itemSlot.DisplayedString = text;
+            var statusBar = Texts["STATUS_BAR_DOWN"];
+            if (statusBar != null)
+                statusBar.DisplayedString = text;
         }
 
         public void AddSlotTexts()
@@ -236,8 +236,8 @@ namespace ELDEVEXMain.views
             else
                 imError.Hide = false;
 
-            var itemSlot = Texts["HD_PERCENT"];
-            itemSlot.DisplayedString = percentUsage.ToString() + " %";
+            var hdPercent = Texts["HD_PERCENT"];
+            hdPercent.DisplayedString = percentUsage.ToString() + " %";
 
             var hdName = Texts["HD_NAME"];
             // Only the first character of the root name is shown; an empty rootDisk would throw

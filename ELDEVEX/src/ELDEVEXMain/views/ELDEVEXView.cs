@@ -167,28 +167,28 @@ namespace ELDEVEXMain.views
             if (size == 0)
                 size = 20;
 
-            var textArray = new Text(text, font, size);
-            textArray.Position = new SFML.System.Vector2f(x, y);
+            var newText = new Text(text, font, size);
+            newText.Position = new SFML.System.Vector2f(x, y);
 
             if (!string.IsNullOrEmpty(color))
             {
                 if (color.Equals("Yellow"))
-                    textArray.Color = SFML.Graphics.Color.Yellow;
+                    newText.Color = SFML.Graphics.Color.Yellow;
                 else if (color.Equals("Red"))
-                    textArray.Color = SFML.Graphics.Color.Red;
+                    newText.Color = SFML.Graphics.Color.Red;
                 else if (color.Equals("Blue"))
-                    textArray.Color = SFML.Graphics.Color.Blue;
+                    newText.Color = SFML.Graphics.Color.Blue;
                 else if (color.Equals("Green"))
-                    textArray.Color = SFML.Graphics.Color.Green;
+                    newText.Color = SFML.Graphics.Color.Green;
                 else if (color.Equals("Cyan"))
-                    textArray.Color = SFML.Graphics.Color.Cyan;
+                    newText.Color = SFML.Graphics.Color.Cyan;
             }
             else
-                textArray.Color = SFML.Graphics.Color.White;
+                newText.Color = SFML.Graphics.Color.White;
 
             // Duplicate text names keep the first entry.
             if (!Texts.Any(c => c.Key.Equals(textName)))
-                Texts.Add(textName, textArray);
+                Texts.Add(textName, newText);
         }
 
         public virtual void CheckViewReady()

@@ -416,7 +416,7 @@ namespace ZenbeRix.Copy
             {
                 if (bFirstLevel)
                 {
-                    var files = sDir.GetFilesMP4();
+                    var files = sDir.GetVideoAndLogFiles();
                     foreach (string f in files)
                     {
                         FileInfo fi = new FileInfo(f);
@@ -428,7 +428,7 @@ namespace ZenbeRix.Copy
 
                 foreach (string d in Directory.GetDirectories(sDir))
                 {
-                    var files = d.GetFilesMP4();
+                    var files = d.GetVideoAndLogFiles();
                     foreach (string f in files)
                     {
                         FileInfo fi = new FileInfo(f);

@@ -119,22 +119,22 @@ namespace ZenbeRix.Disk
         /// </summary>
         public int GetAvailableSlot()
         {
-            int sDisk = 0;
+            int slot = 0;
 
             try
             {
-                List<int> dicKeyCopy;
+                List<int> usedSlots;
                 lock (Disks)
-                    dicKeyCopy = Disks.OrderBy(kp => kp.Value.idx).Select(kp => kp.Value.idx).ToList();
+                    usedSlots = Disks.OrderBy(kp => kp.Value.idx).Select(kp => kp.Value.idx).ToList();
 
-                foreach (var value in dicKeyCopy)
+                foreach (var value in usedSlots)
                 {
-                    if (value == sDisk)
-                        sDisk++;
-                    else if (sDisk < value)
-                        return sDisk;
+                    if (value == slot)
+                        slot++;
+                    else if (slot < value)
+                        return slot;
                     else
-                        Logger.Warn($"GetAvailableSlot: {sDisk}");
+                        Logger.Warn($"GetAvailableSlot: {slot}");
                 }
             }
             catch (Exception ex)
@@ -142,7 +142,7 @@ namespace ZenbeRix.Disk
                 Logger.Error("GetAvailableSlot", ex);
             }
 
-            return sDisk;
+            return slot;
         }
     }
 }

@@ -16,14 +16,14 @@ namespace ELDEVEX.Services.Extensions
         /// Keeps .txt and .log entries as well as .mp4. The match is a lowercase substring test, so
         /// "a.MP4.bak" also passes.
         /// </summary>
-        public static List<string> GetOnlyMP4(this string[] fileNameList)
+        public static List<string> GetOnlyVideosAndLogs(this string[] fileNameList)
         {
             return (from x in fileNameList where x.ToLower().Contains(".mp4") || x.ToLower().Contains(".txt") || x.ToLower().Contains(".log") select x).ToList();
         }
-        public static List<string> GetFilesMP4(this string path)
+        public static List<string> GetVideoAndLogFiles(this string path)
         {
             // Lists only the top folder, not subfolders.
-            return Directory.GetFiles(path).GetOnlyMP4();
+            return Directory.GetFiles(path).GetOnlyVideosAndLogs();
         }      
         /// <summary>
         /// Splits a count of seconds into hours, minutes and seconds with no zero padding, e.g.

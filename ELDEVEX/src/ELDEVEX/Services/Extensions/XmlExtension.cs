@@ -37,9 +37,9 @@ namespace ELDEVEX.Services.Extensions
         {
             XmlRootAttribute xRoot = new XmlRootAttribute { ElementName = rootName, IsNullable = true };
             var serializer = new XmlSerializer(typeof(T), xRoot);
-              using (var stringWriter = new StringReader(input))
+              using (var stringReader = new StringReader(input))
             {
-                return (T)serializer.Deserialize(stringWriter);
+                return (T)serializer.Deserialize(stringReader);
             }
         }
     }
