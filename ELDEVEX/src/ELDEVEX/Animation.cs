@@ -87,7 +87,7 @@ namespace ELDEVEX
                 percent = 100;
             // The index is rounded down: 50 percent of 28 frames gives 0.5 × 27 = 13.5, so frame
             // 13. A negative percent gives a negative index and throws.
-            var frameIdx = ((double)percent / 100d) * ((double)frames.Count - 1d);
+            var frameIdx = percent / 100d * (frames.Count - 1d);
             var currentFrame = frames.ElementAt((int)frameIdx);
             // Frame images are copied into the single sprite texture, so all frames must have the
             // same size as the first.

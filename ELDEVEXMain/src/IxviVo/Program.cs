@@ -152,18 +152,18 @@ namespace IxviVo
                 // form is sized in logical pixels on the current display.
                 if (ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT != 1)
                 {
-                    DEVMODE settings = ELDEVEX.Services.ScreenService.GetCurrentSettings();
+                    DEVMODE settings = ScreenService.GetCurrentSettings();
                     settings.dmPelsWidth = Convert.ToUInt32(width);
                     settings.dmPelsHeight = Convert.ToUInt32(height);
-                    ELDEVEX.Services.ScreenService.ChangeDisplaySettings(ref settings, 0);
+                    ScreenService.ChangeDisplaySettings(ref settings, 0);
                 }
 
                 #region Getting form
                 // With a resize factor of 0.5 and type 5, the form becomes 960x540 inside a
                 // 1920x1080 display mode.
                 frm.Size = new System.Drawing.Size(
-                    (int)(width * PelraTra.Entities.ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT), 
-                    (int)(height * PelraTra.Entities.ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT)
+                    (int)(width * ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT), 
+                    (int)(height * ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT)
                 );
                 #endregion
 
@@ -172,7 +172,7 @@ namespace IxviVo
                 DrawingSurface ds = new DrawingSurface();
                 // The drawing surface takes the form's final size so the SFML view fills the form
                 // exactly.
-                ds.Size = new System.Drawing.Size(frm.Size.Width, frm.Size.Height);
+                ds.Size = frm.Size;
                 frm.Controls.Add(ds);
                 ds.Location = new Point(0, 0);
                 #endregion
@@ -336,10 +336,10 @@ namespace IxviVo
                 // restored only when it was switched.
                 if (ELDEVEXMainConfig.CONFIG_RESIZE_PERCENT != 1)
                 {
-                    DEVMODE settings = ELDEVEX.Services.ScreenService.GetCurrentSettings();
+                    DEVMODE settings = ScreenService.GetCurrentSettings();
                     settings.dmPelsWidth = Convert.ToUInt32(originalResolutionWidth);
                     settings.dmPelsHeight = Convert.ToUInt32(originalResolutionHeight);
-                    ELDEVEX.Services.ScreenService.ChangeDisplaySettings(ref settings, 0);
+                    ScreenService.ChangeDisplaySettings(ref settings, 0);
                 }
             }
         }
@@ -382,7 +382,7 @@ namespace IxviVo
             try
             {
                 return views[Name];
-            } catch(Exception err)
+            } catch(Exception)
             {
                 return null;
             }

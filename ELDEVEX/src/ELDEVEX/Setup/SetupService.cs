@@ -178,9 +178,9 @@ namespace ELDEVEX.Setup
                 ELDEVEXMainConfig.CONFIG_STATIONTYPE = GetParam("STATIONTYPE");
                 // Any value other than "true", ignoring case, becomes false. A missing key gives
                 // null and throws here, which the catch turns into a false return.
-                ELDEVEXMainConfig.CONFIG_DELETE_ORIGIN = (GetParam("DELETE_ORIGIN").ToLower() == "true" ? true : false);
-                ELDEVEXMainConfig.CONFIG_SOUND_ENABLE = (GetParam("SOUND_ENABLE").ToLower() == "true" ? true : false);
-                ELDEVEXMainConfig.CONFIG_SMARTUPDATE_ENABLE = (GetParam("SMARTUPDATE_ENABLE").ToLower() == "true" ? true : false);
+                ELDEVEXMainConfig.CONFIG_DELETE_ORIGIN = GetParam("DELETE_ORIGIN").ToLower() == "true";
+                ELDEVEXMainConfig.CONFIG_SOUND_ENABLE = GetParam("SOUND_ENABLE").ToLower() == "true";
+                ELDEVEXMainConfig.CONFIG_SMARTUPDATE_ENABLE = GetParam("SMARTUPDATE_ENABLE").ToLower() == "true";
                 
                 ELDEVEXMainConfig.CONFIG_RESOLUTION = GetParam("RESOLUTION").ToInt();
                 // Decrypt returns its input when it fails, so a stored plain-text key is passed

@@ -85,7 +85,7 @@ namespace ELDEVEXMain.views
             {
                 // Usage is the share of space not free: 40 GB free of 200 GB gives 100 - 20 = 80,
                 // which shows the error circle.
-                var percentUsage = 100 - ((int)((float)((float)hd.TotalFreeSpace / (float)hd.TotalSize) * 100));
+                var percentUsage = 100 - (int)((float)hd.TotalFreeSpace / hd.TotalSize * 100);
                 UpdateHDStatus(percentUsage, rootDisk);
             }
             else

@@ -59,8 +59,6 @@ namespace ZenbeRix.Copy
 
         private static void CopyFileTask(SlotDisk Disk, DockView currentView)
         {
-            CopyService task;
-
             // DIAMANTE stations wait 10 s before starting and other stations 1.5 s; StartCopy then
             // waits again, for 10 s or 5 s.
             if (ELDEVEXMainConfig.CONFIG_STATIONTYPE.Equals("DIAMANTE"))
@@ -68,28 +66,23 @@ namespace ZenbeRix.Copy
             else
                 Thread.Sleep(1500);
 
-            task = new CopyService()
+            new CopyService()
             {
                 CurrentView = currentView
-            };
-
-            task.StartCopy(Disk);
+            }.StartCopy(Disk);
         }
 
         private static void CopyFirmwareTask(SlotDisk Disk, DockView currentView)
         {
-            CopyService task;
-
             if (ELDEVEXMainConfig.CONFIG_STATIONTYPE.Equals("DIAMANTE"))
                 Thread.Sleep(10000);
             else
                 Thread.Sleep(1500);
 
-            task = new CopyService()
+            new CopyService()
             {
                 CurrentView = currentView
-            };
-            task.CopyFirmware(Disk);
+            }.CopyFirmware(Disk);
         }
 
         /// <summary>
@@ -139,13 +132,8 @@ namespace ZenbeRix.Copy
                     if (this.CurrentView != null)
                         this.CurrentView.UpdateText(Disk.idx, $@"Copiando{'\n'}{Disk.EndingName}");
 
-                    var eventExistsBeforeInsert = false;
-
                     // GetEventsFromLog never returns null, so this flag is always true.
-                    if (ReportService.GetEventsFromLog(diskFileInfo.SlotDisk.EndingName, diskFileInfo.SlotDisk.TeamName, diskFileInfo) == null)
-                        eventExistsBeforeInsert = false;
-                    else
-                        eventExistsBeforeInsert = true;
+                    var eventExistsBeforeInsert = ReportService.GetEventsFromLog(diskFileInfo.SlotDisk.EndingName, diskFileInfo.SlotDisk.TeamName, diskFileInfo) != null;
 
                     Logger.Info($"informações: {eventExistsBeforeInsert}");
 
@@ -313,17 +301,15 @@ namespace ZenbeRix.Copy
                 {
                     string newFileName = "";
 
-                    Info infoFile = new Info();
-
                     var fileExtensions = new List<string> { "log", "txt" };
 
                     if (fileExtensions.Contains(file.Extension.Replace(".", string.Empty).ToLower()))
                     {
-                        var filename = file.Name.Split('.');
-                        var hour = filename[0];
+                        var nameParts = file.Name.Split('.');
+                        var baseName = nameParts[0];
                         // The new name is the part before the first dot plus the current HHmmss,
                         // which keeps repeated dumps of the same log apart.
-                        newFileName = FileInfoExtension.prepareNewPath(new string[] { ELDEVEXMainConfig.CONFIG_PATH_LOG, diskFileInfo.SlotDisk.EndingName, hour + "_" + DateTime.Now.ToString("HH/mm/ss").Replace("/", "") + file.Extension });
+                        newFileName = FileInfoExtension.prepareNewPath(new string[] { ELDEVEXMainConfig.CONFIG_PATH_LOG, diskFileInfo.SlotDisk.EndingName, baseName + "_" + DateTime.Now.ToString("HH/mm/ss").Replace("/", "") + file.Extension });
                     }
                     else if (file.Extension.ToLower() == ".mp4" || file.Extension.ToLower() == "mp4")
                     {

@@ -31,9 +31,9 @@ namespace ELDEVEX.Services.Extensions
         /// </summary>
         public static string ToHourString(this int segundos)
         {
-            var horas = (int)segundos / 3600;
-            var minutos = (int)((segundos % 3600) / 60);
-            var segundosx = (int)((segundos % 3600) % 60);
+            var horas = segundos / 3600;
+            var minutos = (segundos % 3600) / 60;
+            var segundosx = (segundos % 3600) % 60;
             return $"{horas}:{minutos}:{segundosx}";
         }
 
