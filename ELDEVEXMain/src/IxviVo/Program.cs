@@ -19,6 +19,7 @@ using ZenbeRix.Copy;
 using ELDEVEX.Services;
 using ZenbeRix.Report;
 using ZenbeRix;
+using PelraTra.Constants;
 using PelraTra.Entities;
 
 namespace IxviVo
@@ -87,7 +88,7 @@ namespace IxviVo
 
                 // Type 1 is compared as a number, the others as text, so a value like "02" matches
                 // no text branch and falls through to 1024x768.
-                if (resolution == 1)
+                if (resolution == Resolution._800_600_8_SLOTS)
                 {
                     Logger.Info("Resolucao Escolhida: Resolution._800_600_8_SLOTS");
                     width = 800;

@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using System;
 using System.Linq;
 using NLog;
+using PelraTra.Constants;
 using PelraTra.Entities;
 using ZenbeRix.Report;
 using System.Threading;
@@ -242,31 +243,31 @@ namespace ELDEVEX.Setup
         {
             switch (resolution)
             {
-                case 1:
+                case Resolution._800_600_8_SLOTS:
                     xmlResolution = "gui_800.xml";
                     break;
-                case 2:
+                case Resolution._1024_768_8_SLOTS:
                     xmlResolution = "gui_1024.xml";
                     break;
-                case 3:
+                case Resolution._1280_1024_8_SLOTS:
                     xmlResolution = "gui_1280.xml";
                     break;
-                case 4:
+                case Resolution._1366_768_8_SLOTS:
                     xmlResolution = "gui_1366.xml";
                     break;
-                case 5:
+                case Resolution._1920_1080_8_SLOTS:
                     xmlResolution = "gui_1920.xml";
                     break;
-                case 6:
+                case Resolution._1920_1080_16_SLOTS:
                     xmlResolution = "gui_1920-16.xml";
                     break;
-                case 7:
+                case Resolution._1366_768_16_SLOTS:
                     xmlResolution = "gui_1366-16.xml";
                     break;
-                case 8:
+                case Resolution._1280_1024_16_SLOTS:
                     xmlResolution = "gui_1280-16.xml";
                     break;
-                case 9:
+                case Resolution._1920_1080_32_SLOTS:
                     xmlResolution = "gui_1920-32.xml";
                     break;
                 default:

@@ -47,7 +47,7 @@ namespace ZenbeRix.Disk
                 {
                     idx = sIndex,
                     USBDisk = Disk,
-                    state = 1
+                    state = SlotDisk.ST_ONGOING
                 };
 
                 view.UpdateText(slotDisk.idx, "Carregando");

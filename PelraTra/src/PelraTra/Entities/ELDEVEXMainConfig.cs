@@ -1,3 +1,4 @@
+using PelraTra.Constants;
 using System;
 
 namespace PelraTra.Entities
@@ -28,7 +29,7 @@ namespace PelraTra.Entities
 
         public static bool CONFIG_SOUND_ENABLE = true;
 
-        public static int CONFIG_RESOLUTION = 1;
+        public static int CONFIG_RESOLUTION = Resolution._800_600_8_SLOTS;
 
         public static string CONFIG_GUI_IMAGE_SUPERIORLOGO = "";
 
