@@ -4,7 +4,6 @@ using PelraTra.Entities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 namespace ELDEVEX
 {

@@ -9,7 +9,6 @@ using SFML.System;
 using IxviVo.core.form;
 using ELDEVEXMain.core.gui;
 using ELDEVEXMain.views;
-using SFML.Window;
 using ELDEVEX.core.gui;
 using ELDEVEX.Setup;
 using System.IO;

@@ -1,4 +1,3 @@
-using Microsoft.Win32;
 using ELDEVEX.Services.Extensions;
 using System.IO;
 using System.Text;

@@ -3,7 +3,6 @@ using ELDEVEX;
 using ELDEVEX.Services.Extensions;
 using ELDEVEX.Setup;
 using PelraTra.Entities;
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -1,5 +1,4 @@
 using NLog;
-using ELDEVEX.Services.Extensions;
 using ELDEVEXMain.views;
 using IxviVo.entities;
 using ZenbeRix.Copy;

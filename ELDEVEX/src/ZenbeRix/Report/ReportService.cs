@@ -1,16 +1,13 @@
 using NLog;
 using OfficeOpenXml;
-using OfficeOpenXml.Drawing;
 using ELDEVEX.Services.Extensions;
 using PelraTra.Entities;
 using IxviVo.entities;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Event = PelraTra.Entities.Evento;
-using NReco.VideoInfo;
 
 namespace ZenbeRix.Report
 {

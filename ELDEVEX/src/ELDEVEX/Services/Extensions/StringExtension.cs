@@ -1,12 +1,8 @@
 using IxviVo.entities;
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics.Eventing.Reader;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Security.AccessControl;
 
 namespace ELDEVEX.Services.Extensions
 {
